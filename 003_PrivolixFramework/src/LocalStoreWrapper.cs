@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Privolix.Framework.LocalStore;
 using Privolix.Framework.LocalStore.LocalStoreDataSetTableAdapters;
 using System.Data;
 using System.Collections;
@@ -499,7 +500,7 @@ namespace Privolix.Framework
                         bool unlimitedFound = false;
                         // Walks from the last row down to index 1, so row 0 is never deleted here
                         // and is the one returned below.
-                        for (int index = dataTable.Rows.Count - 1; index >= 0; index--)
+                        for (int index = dataTable.Rows.Count - 1; index > 0; index--)
                         {
                             // Once a row with unlimited launches has been seen, every lower row
                             // except row 0 is deleted outright, whatever it holds.

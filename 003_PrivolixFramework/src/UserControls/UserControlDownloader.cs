@@ -291,7 +291,7 @@ namespace Privolix.Framework.UserControls
                     CurrentPacketCount++;
 
                     string TextDescription = String.Format(CultureInfo.CurrentCulture,
-                                                        Resources.UserControlMessageMergingPacketAfterDownload,
+                                                        Resources.UserControlMessageMergingDownloadedFiles,
                                                         CurrentPacketCount, totalNumberOfPackets);
                     // Convert.ToInt32 rounds half to even: 1 of 8 = 12.5 gives 12, and 3 of 8 =
                     // 37.5 gives 38.
