@@ -24,8 +24,14 @@ namespace Privolix.Tests
         internal static FrameworkController NewController()
         {
             NewFolder();
-            File.Delete(FrameworkConstants.StoreBackupLocation);
+            Cleanup();
             return new FrameworkController();
+        }
+
+        /// <summary>Removes the hidden store a test wrote, so no later program finds it.</summary>
+        internal static void Cleanup()
+        {
+            File.Delete(FrameworkConstants.StoreBackupLocation);
         }
 
         internal static string VisibleStorePath

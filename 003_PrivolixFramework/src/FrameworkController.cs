@@ -199,6 +199,21 @@ namespace Privolix.Framework
         }
 
         /// <summary>
+        /// Records a product in the store, so its updates can be checked and installed.
+        /// </summary>
+        /// <param name="productName">Name of the product, for the log</param>
+        /// <param name="productGuid">Product guid</param>
+        /// <param name="folderPath">Folder the product is installed in</param>
+        /// <param name="installed">Whether the product is installed</param>
+        /// <param name="version">Installed version</param>
+        /// <param name="msiPath">Path of the product's MSI</param>
+        public void RegisterProduct(string productName, Guid productGuid, string folderPath, bool installed, Version version, string msiPath)
+        {
+            Logging.LogMessage(string.Format(FrameworkConstants.RegisteringProductMessage, productName, msiPath, folderPath, installed));
+            LocalStoreWrapper.EnsureProductExistsInStore(productGuid, folderPath, installed, version, msiPath);
+        }
+
+        /// <summary>
         /// Asks the server for newer versions of the products in the parameter.
         /// </summary>
         /// <param name="parameter">Products and their current versions</param>

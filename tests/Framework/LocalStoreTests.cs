@@ -5,8 +5,13 @@ using Xunit;
 
 namespace Privolix.Tests.Framework
 {
-    public class LocalStoreTests
+    public class LocalStoreTests : IDisposable
     {
+        public void Dispose()
+        {
+            TestStore.Cleanup();
+        }
+
         [Fact]
         public void ControllerWritesBothStoresAndWhatIsSavedReadsBackFromTheHiddenOne()
         {
