@@ -50,7 +50,10 @@ namespace Privolix.Tests
                 this.Port = ((IPEndPoint)probe.LocalEndpoint).Port;
                 probe.Stop();
             }
-            this.m_Server = new UpdateServer.UpdateServer(this.Folder, this.Port);
+            if (this.m_Server == null)
+            {
+                this.m_Server = new UpdateServer.UpdateServer(this.Folder, this.Port);
+            }
             controller.Settings.ServerUrl = "http://127.0.0.1:" + this.Port + "/";
             LocalStoreWrapper.SaveSettings(controller.Settings);
             return this;
@@ -61,6 +64,7 @@ namespace Privolix.Tests
             if (this.m_Server != null)
             {
                 this.m_Server.Dispose();
+                this.m_Server = null;
             }
         }
 

@@ -486,7 +486,7 @@ namespace Privolix.Framework.Client
         /// exists, one logon attempt is made. The recursive call happens only after a token is
         /// present, so it returns on its first line. If logon fails, the URL is returned unchanged.
         /// </summary>
-        private static string GenerateUrlWithLoginToken(string url)
+        internal static string GenerateUrlWithLoginToken(string url)
         {
             if (!string.IsNullOrEmpty( ServerProxy.LoginToken))
             {
@@ -841,7 +841,7 @@ namespace Privolix.Framework.Client
                 fileStreamToRead.Close();
                 try
                 {
-                    if (!Privolix.Framework.Products.Crypto.FrameworkCryptography.VerifyHash(fileBytes, update.HashCode))
+                    if (!FrameworkConstants.VerifyHash(update.HashCode, fileBytes))
                     {
                         ClientFrameworkStorage.DeleteFile(fullFilePath, storage, false);
                         return false;
