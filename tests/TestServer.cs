@@ -85,21 +85,40 @@ namespace Privolix.Tests
         /// </summary>
         internal static byte[] UpdaterAssembly(string version)
         {
+            return File.ReadAllBytes(UpdaterAssemblyFile(version, true));
+        }
+
+        /// <summary>
+        /// The updater assembly as a file; its VerifyUpdate answers verifies.
+        /// </summary>
+        internal static string UpdaterAssemblyFile(string version, bool verifies)
+        {
             string source = @"
 using System.IO;
 public class SampleUpdater : Privolix.Framework.Updates.PrivolixProductUpdater
 {
     public override void PerformUpdate(string folder) { File.WriteAllText(Path.Combine(folder, ""version.txt""), """ + version + @"""); }
-    public override bool VerifyUpdate(string folder) { return File.Exists(Path.Combine(folder, ""version.txt"")); }
+    public override bool VerifyUpdate(string folder) { return """ + verifies + @""" == ""True""; }
     public override void EnsureRegistration(string folder) { }
     public override string[] FilesToBackup(string folder) { return new string[] { Path.Combine(folder, ""version.txt"") }; }
     public override void UndoUpdate(string folder) { }
 }";
+            return Compile(source, null, typeof(FrameworkController).Assembly.Location);
+        }
+
+        /// <summary>Compiles an assembly, signed with the key pair when one is given.</summary>
+        internal static string Compile(string source, byte[] keyPair, params string[] references)
+        {
             string output = Path.Combine(Path.GetTempPath(), "privolix-tests", Guid.NewGuid().ToString("N") + ".dll");
-            CompilerParameters parameters = new CompilerParameters(new string[] { typeof(FrameworkController).Assembly.Location }, output);
+            CompilerParameters parameters = new CompilerParameters(references, output);
+            if (keyPair != null)
+            {
+                File.WriteAllBytes(output + ".snk", keyPair);
+                parameters.CompilerOptions = "-keyfile:\"" + output + ".snk\"";
+            }
             CompilerResults results = new CSharpCodeProvider().CompileAssemblyFromSource(parameters, source);
-            Assert.Empty(results.Errors);
-            return File.ReadAllBytes(output);
+            Assert.False(results.Errors.HasErrors);
+            return output;
         }
 
         /// <summary>Runs the window messages until the condition holds.</summary>

@@ -31,7 +31,7 @@ namespace Privolix.PowerPoint.Products
 
         public LicenseSerializer(PowerPoint.Products.ProductsDataSet.LicensesRow license)
         {
-            if (!license.IsRemainingNull())
+            if (!license.IsExpirationNull())
             {
                 this.m_Expiration = license.Expiration;
             }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
-using PrivolixFramework = Privolix.Framework.Products;
+using PrivolixFramework = Privolix.Framework;
 using System.IO;
 using Privolix.PowerPoint.Products;
 
@@ -82,7 +82,7 @@ namespace Privolix.PowerPoint.Products.ProductUpdates
 
             foreach (Type type in updateAssembly.GetTypes())
             {
-                if (typeof(PrivolixFramework.ProductUpdates.PrivolixProductUpdater).IsAssignableFrom(type))
+                if (typeof(PrivolixFramework.Updates.PrivolixProductUpdater).IsAssignableFrom(type))
                 {
                     classes.Add(type);
                 }
@@ -93,7 +93,7 @@ namespace Privolix.PowerPoint.Products.ProductUpdates
                 throw new ApplicationException("No updates defined in assembly.");
             }
 
-            PrivolixFramework.ProductUpdates.PrivolixProductUpdater updater;
+            PrivolixFramework.Updates.PrivolixProductUpdater updater;
             string tempMessage = null;
             StringBuilder messages = new StringBuilder();
 
@@ -104,7 +104,7 @@ namespace Privolix.PowerPoint.Products.ProductUpdates
             // deleted.
             foreach (Type updater_type in classes)
             {
-                updater = Activator.CreateInstance(updater_type) as PrivolixFramework.ProductUpdates.PrivolixProductUpdater;
+                updater = Activator.CreateInstance(updater_type) as PrivolixFramework.Updates.PrivolixProductUpdater;
                 proceedWithNextUpdate = RunUpdate(installationFolder, updater, out tempMessage);
                 // Every message is kept, including the failing update's, each followed by CRLF.
                 messages.Append(tempMessage);
@@ -123,7 +123,7 @@ namespace Privolix.PowerPoint.Products.ProductUpdates
 
         private static bool RunUpdate(
             string installationFolder,
-            PrivolixFramework.ProductUpdates.PrivolixProductUpdater update, out string updateMessage)
+            PrivolixFramework.Updates.PrivolixProductUpdater update, out string updateMessage)
         {
             bool success = true;
 
@@ -134,7 +134,8 @@ namespace Privolix.PowerPoint.Products.ProductUpdates
 
             try
             {
-                success = update.PerformUpdate(installationFolder, out updateMessage);
+                update.PerformUpdate(installationFolder);
+                updateMessage = update.GetType().Name + " performed.";
                 success = update.VerifyUpdate(installationFolder);
             }
             catch(Exception ex)
@@ -170,6 +171,7 @@ namespace Privolix.PowerPoint.Products.ProductUpdates
                 try
                 {
                     // Each file's error is swallowed so the remaining files are still restored.
+                    File.Delete(fileToBackup);
                     File.Move(restoreFilePath, fileToBackup);
                 }
                 catch (Exception)
