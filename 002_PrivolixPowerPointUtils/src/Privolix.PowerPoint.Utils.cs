@@ -516,7 +516,7 @@ namespace Privolix.PowerPoint.Utils
         {
             for (int i = 0; i < textRange.Length; i++)
             {
-                TextRange character = textRange.Characters(i, 1);
+                TextRange character = textRange.Characters(i + 1, 1);
                 
                 AddObject(FontAttributes.FontName, fontNameList, false, character.Font.Name);
                 AddObject(FontAttributes.FontSize, fontSizeList, false, character.Font.Size.ToString());
@@ -669,7 +669,7 @@ namespace Privolix.PowerPoint.Utils
                 {
                     for (int i = 0; i < shape.TextFrame.TextRange.Length; i++)
                     {
-                        TextRange character = shape.TextFrame.TextRange.Characters(i, 1);
+                        TextRange character = shape.TextFrame.TextRange.Characters(i + 1, 1);
 
                         // Size and colour are compared as text in the same format that
                         // LoadSimilarAttributesLists produced. Changing how either side formats
@@ -833,7 +833,7 @@ namespace Privolix.PowerPoint.Utils
                 {
                     for (int i = 0; i < shape.TextFrame.TextRange.Length; i++)
                     {
-                        TextRange character = shape.TextFrame.TextRange.Characters(i, 1);
+                        TextRange character = shape.TextFrame.TextRange.Characters(i + 1, 1);
 
                         if (attrName == FontAttributes.FontName.ToString() && character.Font.Name == attrType)
                         {
@@ -1232,9 +1232,9 @@ namespace Privolix.PowerPoint.Utils
                     if (shape.Type == MsoShapeType.msoGroup && shape.Id == groupId)
                     {
                         GroupShapes groupShapes = shape.GroupItems;
-                        foreach (Shape groupShape in groupShapes)
+                        foreach (Shape groupItem in groupShapes)
                         {
-                            if (groupShape.Type.ToString().Substring(3) == shapeName)
+                            if (groupItem.Type.ToString().Substring(3) == shapeName)
                             {
                                 totalShapes = totalShapes + 1;
                             }
@@ -1262,9 +1262,9 @@ namespace Privolix.PowerPoint.Utils
                             if (groupShape)
                             {
                                 GroupShapes groupShapes = shape.GroupItems;
-                                foreach (Shape groupShape in groupShapes)
+                                foreach (Shape groupItem in groupShapes)
                                 {
-                                    if (groupShape.Type.ToString().Substring(3) == shapeName)
+                                    if (groupItem.Type.ToString().Substring(3) == shapeName)
                                     {
                                         totalShapes = totalShapes + 1;
                                     }
