@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 
 namespace Privolix.Tests
@@ -14,6 +15,7 @@ namespace Privolix.Tests
         private readonly Queue<KeyValuePair<Func<Form, bool>, Action<Form>>> m_Steps = new Queue<KeyValuePair<Func<Form, bool>, Action<Form>>>();
         private readonly Timer m_Timer = new Timer();
         private readonly List<string> m_Seen = new List<string>();
+        private Form m_Seeing;
 
         internal Dialogs()
         {
@@ -26,6 +28,13 @@ namespace Privolix.Tests
         internal IList<string> Seen
         {
             get { return this.m_Seen; }
+        }
+
+        /// <summary>Answers the next open form that matches.</summary>
+        internal Dialogs Then(Func<Form, bool> match, Action<Form> answer)
+        {
+            this.m_Steps.Enqueue(new KeyValuePair<Func<Form, bool>, Action<Form>>(match, answer));
+            return this;
         }
 
         internal Dialogs Then<T>(Action<T> answer) where T : Form
@@ -60,15 +69,18 @@ namespace Privolix.Tests
 
         private static IEnumerable<Button> Buttons(Control parent)
         {
+            return All(parent).OfType<Button>();
+        }
+
+        /// <summary>Every control in the parent, at any depth.</summary>
+        internal static IEnumerable<Control> All(Control parent)
+        {
             foreach (Control child in parent.Controls)
             {
-                if (child is Button)
+                yield return child;
+                foreach (Control inner in All(child))
                 {
-                    yield return (Button)child;
-                }
-                foreach (Button button in Buttons(child))
-                {
-                    yield return button;
+                    yield return inner;
                 }
             }
         }
@@ -81,10 +93,17 @@ namespace Privolix.Tests
             }
             KeyValuePair<Func<Form, bool>, Action<Form>> step = this.m_Steps.Peek();
             Form form = Application.OpenForms.Cast<Form>().LastOrDefault(open => open.Visible && step.Key(open));
-            if (form != null)
+            // A form is answered on the tick after it is first seen, once it has finished showing.
+            if (form != null && form != this.m_Seeing)
+            {
+                this.m_Seeing = form;
+            }
+            else if (form != null)
             {
                 this.m_Steps.Dequeue();
-                this.m_Seen.Add(form.Text + ": " + string.Join(" ", form.Controls.Cast<Control>().Where(c => c is Label).Select(c => c.Text)));
+                // Mono's message box keeps its text in a field rather than a label.
+                FieldInfo message = form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
+                this.m_Seen.Add(form.Text + ": " + (message != null ? message.GetValue(form) : string.Join(" ", form.Controls.Cast<Control>().Where(c => c is Label).Select(c => c.Text))));
                 // Run after this tick returns: an answer that opens another modal dialog must not
                 // hold the timer that answers it.
                 form.BeginInvoke(step.Value, form);

@@ -53,6 +53,7 @@ namespace Privolix.PowerPoint.AddIn
                 row.Version = version.ToString();
                 row.RegistrationKey = Guid.Empty;
                 products.Updates.AddUpdatesRow(row);
+                Privolix.Framework.Products.FrameworkServerUpdates.UpdatesHandler.FillInAdditionalUpdateInfo(products);
                 updates = ServerProxy.CheckForUpdates(products);
             }
             catch (Exception exception)
