@@ -72,18 +72,6 @@ namespace Privolix.Framework.LocalStore
         internal sealed class UsersRow : DataRow
         {
             internal UsersRow(DataRowBuilder builder) : base(builder) { }
-
-            public string UserGuid
-            {
-                get { return (string)this["UserGuid"]; }
-                set { this["UserGuid"] = value; }
-            }
-
-            public string UserName
-            {
-                get { return (string)this["UserName"]; }
-                set { this["UserName"] = value; }
-            }
         }
         #endregion Users
 

@@ -66,7 +66,7 @@ namespace Privolix.Framework.Products.FrameworkServerUpdates
                     }
                     Application.DoEvents();
 
-                    string mergedFile = Path.Combine(product.Controller.GetUpdateDownloadFolder(update.ProductGuid, update.UpdateGuid), FrameworkConstants.ConvertGuidToString(update.UpdateFiles[0].FileGuid));
+                    string mergedFile = MergedFilePath(product.Controller, update);
                     if (LocalStoreWrapper.IsDownloadComplete(update.UpdateGuid) && File.Exists(mergedFile))
                     {
                         string folder = ClientFrameworkStorage.GetOrCreateFolderForUpdate(row.ProductUid, row.UpdateUid, storage);
@@ -93,7 +93,7 @@ namespace Privolix.Framework.Products.FrameworkServerUpdates
             {
                 FrameworkController controller = ServerProxy.CurrentProduct.Controller;
                 UpdateDefinition update = LocalStoreWrapper.GetUpdateFromStoreByGuid(new Guid(Path.GetFileNameWithoutExtension(updatePath)));
-                string mergedFile = Path.Combine(controller.GetUpdateDownloadFolder(update.ProductGuid, update.UpdateGuid), FrameworkConstants.ConvertGuidToString(update.UpdateFiles[0].FileGuid));
+                string mergedFile = MergedFilePath(controller, update);
                 using (IsolatedStorageFileStream source = new IsolatedStorageFileStream(updatePath, FileMode.Open, FileAccess.Read, storage))
                 using (FileStream target = File.Create(mergedFile))
                 {
@@ -109,6 +109,13 @@ namespace Privolix.Framework.Products.FrameworkServerUpdates
                 message = exception.Message + " ";
                 return false;
             }
+        }
+        /// <summary>
+        /// The file the framework's download merges an update's first file into.
+        /// </summary>
+        private static string MergedFilePath(FrameworkController controller, UpdateDefinition update)
+        {
+            return Path.Combine(controller.GetUpdateDownloadFolder(update.ProductGuid, update.UpdateGuid), FrameworkConstants.ConvertGuidToString(update.UpdateFiles[0].FileGuid));
         }
         #endregion static methods
     }
