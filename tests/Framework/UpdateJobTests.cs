@@ -96,7 +96,8 @@ namespace Privolix.Tests.Framework
         public void DownloadFetchesEveryPacketAndMergesTheFiles()
         {
             FrameworkController controller = TestStore.NewController();
-            byte[] content = TestServer.Content(UpdateServer.UpdateServer.PacketSize * 2 + 5, false);
+            // 202 packets in all: 201 of 202 is 99.5 %, which must not end the download early.
+            byte[] content = TestServer.Content(UpdateServer.UpdateServer.PacketSize * 199 + 5, false);
             using (TestServer server = new TestServer())
             using (Form form = new Form())
             {

@@ -359,15 +359,16 @@ namespace Privolix.Framework.UserControls
             int PacketsReceived = downloader.GetNumberOfPacketsCompleted(
                 arguments.Update);
 
-            int Progress = Convert.ToInt32(((double)PacketsReceived
-                / (double)totalNumberOfPackets) * 100);
+            int Progress = Convert.ToInt32(Math.Floor(((double)PacketsReceived
+                / (double)totalNumberOfPackets) * 100));
 
             arguments.Worker.ReportProgress(Progress);
 
             string TextDescription = String.Empty;
 
             // The loop also ends when DownloadNextAvailablePacket reports nothing left, which
-            // forces Progress to 100.
+            // forces Progress to 100. Progress is rounded down, so it reaches 100 only when every
+            // packet is in.
             while ((Progress < 100) 
                     //Will stop downloading when cancelled
                     && (arguments.Worker.CancellationPending == false)) 
@@ -388,8 +389,8 @@ namespace Privolix.Framework.UserControls
                     PacketsReceived = downloader.GetNumberOfPacketsCompleted(
                         arguments.Update);
 
-                    Progress = Convert.ToInt32(((double)PacketsReceived
-                        / (double)totalNumberOfPackets) * 100);
+                    Progress = Convert.ToInt32(Math.Floor(((double)PacketsReceived
+                        / (double)totalNumberOfPackets) * 100));
 
                     TextDescription = String.Format(CultureInfo.CurrentCulture,
                                                     Resources.UserControlMessageDownloadingPackets,
