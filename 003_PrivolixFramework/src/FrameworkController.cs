@@ -10,7 +10,8 @@ namespace Privolix.Framework
 
     /// <summary>
     /// Starts the framework for the current user: writes the local store and its hidden copy
-    /// when absent, points the store at both, loads the settings and talks to the update server.
+    /// when absent, points the store at both, records the framework in it as a product, loads
+    /// the settings and talks to the update server.
     /// </summary>
     public sealed class FrameworkController
     {
@@ -51,6 +52,7 @@ namespace Privolix.Framework
             new FrameworkInstaller().InstallFrameworkOnMachine();
             string storePath = Path.GetFullPath(Path.Combine(FrameworkInstaller.LocalStoreLocation, FrameworkConstants.DatabaseFileName));
             LocalStoreWrapper.SetLocalStoreConnectionString(GenerateConnectionString(storePath), GenerateConnectionString(FrameworkConstants.StoreBackupLocation));
+            LocalStoreWrapper.EnsureProductExistsInStore(FrameworkConstants.FrameworkProductGuid, GetFrameworkFolder(), true, FrameworkVersion, string.Empty);
             this.m_Settings = LocalStoreWrapper.LoadSettings();
             this.m_WebServiceHandler = new WebServiceHandler(new WebServiceProxy(this.m_Settings));
 

@@ -239,11 +239,14 @@ namespace Privolix.Tests.Framework
                 form.Show();
                 status.FillInProductStatus(controller);
                 ListView products = Find<ListView>(status, "m_ListViewProducts");
-                TestServer.PumpUntil(() => products.Items[0].SubItems[2].Text != "Checking Server...");
+                ListViewItem product = products.Items[FrameworkConstants.ConvertGuidToString(m_Product)];
+                TestServer.PumpUntil(() => product.SubItems[2].Text != "Checking Server...");
 
-                Assert.Equal("1.0", products.Items[0].SubItems[1].Text);
-                Assert.Equal("2.0", products.Items[0].SubItems[2].Text);
-                products.Items[0].Selected = true;
+                Assert.Equal("1.0", product.SubItems[1].Text);
+                Assert.Equal("2.0", product.SubItems[2].Text);
+                ListViewItem framework = products.Items[FrameworkConstants.ConvertGuidToString(FrameworkConstants.FrameworkProductGuid)];
+                Assert.Equal(FrameworkController.FrameworkVersion.ToString(), framework.SubItems[1].Text);
+                product.Selected = true;
                 Application.DoEvents();
                 Assert.Equal(update.UpdateGuid, status.CurrentSelectedUpdate.UpdateGuid);
                 Assert.True(Find<Button>(status, "m_ButtonDownload").Enabled);
@@ -255,13 +258,26 @@ namespace Privolix.Tests.Framework
         }
 
         [Fact]
-        public void LaunchUpdaterStartsTheManagerWhichInstallsTheNamedUpdates()
+        public void TheFrameworkIsInItsStoreAndTheManagerItLaunchesInstallsItsUpdate()
         {
             FrameworkController controller = TestStore.NewController();
-            string productFolder = Path.GetFullPath("Product");
+            Guid framework = FrameworkConstants.FrameworkProductGuid;
+            string folder;
+            Version version;
+            Assert.True(controller.GetProductInformation(framework, out folder, out version));
+            Assert.Equal(FrameworkController.GetFrameworkFolder(), folder);
+            Assert.Equal(FrameworkController.FrameworkVersion, version);
+            Version newer = new Version(version.Major, version.Minor + 1);
+            File.WriteAllText(Path.Combine(folder, "version.txt"), version.ToString());
             using (TestServer server = new TestServer())
+            using (Form form = new Form())
             {
-                UpdateDefinition update = DownloadUpdater(controller, server, productFolder);
+                server.AddFile(framework, newer.ToString(), "FrameworkUpdate.dll", TestServer.UpdaterAssembly(newer.ToString()));
+                server.Start(controller);
+                CheckForUpdatesParameter parameter = new CheckForUpdatesParameter();
+                parameter.AddProduct(framework, version);
+                UpdateDefinition update = controller.CheckForUpdates(parameter)[0];
+                Download(form, controller, update);
                 string here = AppDomain.CurrentDomain.BaseDirectory;
                 foreach (string file in Directory.GetFiles(here, "*.dll").Concat(Directory.GetFiles(here, "*.exe")))
                 {
@@ -276,8 +292,8 @@ namespace Privolix.Tests.Framework
                 }
                 try
                 {
-                    TestServer.PumpUntil(() => LocalStoreWrapper.GetDownloadsThatHaveCompletedAndNotInstalled().Length == 0);
-                    Assert.Equal("2.0", File.ReadAllText(Path.Combine(productFolder, "version.txt")));
+                    TestServer.PumpUntil(() => controller.GetProductInformation(framework, out folder, out version) && version == newer);
+                    Assert.Equal(newer.ToString(), File.ReadAllText(Path.Combine(folder, "version.txt")));
                 }
                 finally
                 {
