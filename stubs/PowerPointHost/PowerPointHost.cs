@@ -9,6 +9,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Threading;
 using System.Xml.Linq;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.PowerPoint;
@@ -171,7 +172,7 @@ namespace PowerPointHost
             }
         }
 
-        private void PrintState()
+        internal void PrintState()
         {
             this.Output.WriteLine("groups shown: " + string.Join(" ", this.m_RibbonXml.Descendants(m_CustomUI + "group").Where(this.IsVisible).Select(g => (string)g.Attribute("id"))));
             DocumentWindow window = this.Application.ActiveWindow;
@@ -303,7 +304,12 @@ namespace PowerPointHost
 
     public static class Program
     {
-        /// <summary>PowerPointHost.exe presentation.xml [control id]... (ids from input when none are given)</summary>
+        /// <summary>
+        /// PowerPointHost.exe presentation.xml [control id]... (ids from input when none are given).
+        /// Like PowerPoint, it pumps window messages while it waits for its next id, and after the
+        /// last one until the forms the add-in opened are closed; an empty input line prints the
+        /// slide again.
+        /// </summary>
         [STAThread]
         public static int Main(string[] arguments)
         {
@@ -315,10 +321,39 @@ namespace PowerPointHost
             System.Windows.Forms.Application.EnableVisualStyles();
             Console.Out.Flush();
             Host host = new Host(arguments[0], Console.Out);
-            foreach (string id in arguments.Length > 1 ? arguments.Skip(1) : ReadLines())
+            IEnumerable<string> ids = arguments.Length > 1 ? arguments.Skip(1) : ReadLines();
+            System.Windows.Forms.Control uiThread = new System.Windows.Forms.Control();
+            uiThread.CreateControl();
+            System.Windows.Forms.Timer whenClosed = new System.Windows.Forms.Timer();
+            whenClosed.Interval = 100;
+            whenClosed.Tick += delegate
             {
-                host.Press(id);
-            }
+                if (System.Windows.Forms.Application.OpenForms.Count == 0)
+                {
+                    System.Windows.Forms.Application.ExitThread();
+                }
+            };
+            Thread reader = new Thread(delegate()
+            {
+                foreach (string id in ids)
+                {
+                    uiThread.Invoke(new Action(delegate
+                    {
+                        if (id.Length == 0)
+                        {
+                            host.PrintState();
+                        }
+                        else
+                        {
+                            host.Press(id);
+                        }
+                    }));
+                }
+                uiThread.Invoke(new Action(whenClosed.Start));
+            });
+            reader.IsBackground = true;
+            reader.Start();
+            System.Windows.Forms.Application.Run();
             return 0;
         }
 
@@ -326,10 +361,7 @@ namespace PowerPointHost
         {
             for (string line = Console.ReadLine(); line != null; line = Console.ReadLine())
             {
-                if (line.Trim().Length > 0)
-                {
-                    yield return line.Trim();
-                }
+                yield return line.Trim();
             }
         }
     }
