@@ -193,10 +193,16 @@ namespace Privolix.Tests.Framework
             Directory.CreateDirectory(productFolder);
             File.WriteAllText(Path.Combine(productFolder, "version.txt"), "1.0");
             controller.RegisterProduct("Sample", m_Product, productFolder, true, new Version(1, 0), string.Empty);
-            server.AddFile(m_Product, "2.0", "SampleUpdate.dll", TestServer.UpdaterAssembly("2.0"));
+            return ServeAndDownloadUpdater(controller, server, m_Product, new Version(1, 0), new Version(2, 0));
+        }
+
+        /// <summary>Serves an updater of the product's newer version, checks for it and downloads it.</summary>
+        private static UpdateDefinition ServeAndDownloadUpdater(FrameworkController controller, TestServer server, Guid product, Version current, Version newer)
+        {
+            server.AddFile(product, newer.ToString(), "SampleUpdate.dll", TestServer.UpdaterAssembly(newer.ToString()));
             server.Start(controller);
             CheckForUpdatesParameter parameter = new CheckForUpdatesParameter();
-            parameter.AddProduct(m_Product, new Version(1, 0));
+            parameter.AddProduct(product, current);
             UpdateDefinition update = controller.CheckForUpdates(parameter)[0];
             using (Form form = new Form())
             {
@@ -270,14 +276,8 @@ namespace Privolix.Tests.Framework
             Version newer = new Version(version.Major, version.Minor + 1);
             File.WriteAllText(Path.Combine(folder, "version.txt"), version.ToString());
             using (TestServer server = new TestServer())
-            using (Form form = new Form())
             {
-                server.AddFile(framework, newer.ToString(), "FrameworkUpdate.dll", TestServer.UpdaterAssembly(newer.ToString()));
-                server.Start(controller);
-                CheckForUpdatesParameter parameter = new CheckForUpdatesParameter();
-                parameter.AddProduct(framework, version);
-                UpdateDefinition update = controller.CheckForUpdates(parameter)[0];
-                Download(form, controller, update);
+                UpdateDefinition update = ServeAndDownloadUpdater(controller, server, framework, version, newer);
                 string here = AppDomain.CurrentDomain.BaseDirectory;
                 foreach (string file in Directory.GetFiles(here, "*.dll").Concat(Directory.GetFiles(here, "*.exe")))
                 {
