@@ -43,6 +43,7 @@ namespace Privolix.Framework
         private static void ExportDatabaseFile(string targetPath)
         {
             string filename = Path.Combine(targetPath, FrameworkConstants.DatabaseFileName);
+            bool failed = false;
             try
             {
                 if (File.Exists(filename))
@@ -54,15 +55,21 @@ namespace Privolix.Framework
                     File.Copy(FrameworkConstants.StoreBackupLocation, filename);
                     return;
                 }
-                FileStream targetFile = File.Create(filename);
-                targetFile.Write(Resources.PRIVOLIXFrameworkLocalStore, 0, Resources.PRIVOLIXFrameworkLocalStore.Length);
-                targetFile.Flush();
-                targetFile.Close();
-                targetFile = null;
+                using (FileStream targetFile = File.Create(filename))
+                {
+                    targetFile.Write(Resources.PRIVOLIXFrameworkLocalStore, 0, Resources.PRIVOLIXFrameworkLocalStore.Length);
+                    targetFile.Flush();
+                }
+            }
+            catch (Exception)
+            {
+                // A store that failed to be written is not copied to the backup.
+                failed = true;
+                throw;
             }
             finally
             {
-                if (!File.Exists(FrameworkConstants.StoreBackupLocation))
+                if (!failed && !File.Exists(FrameworkConstants.StoreBackupLocation))
                 {
                     File.Copy(filename, FrameworkConstants.StoreBackupLocation);
                 }

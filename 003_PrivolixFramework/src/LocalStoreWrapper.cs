@@ -29,52 +29,58 @@ namespace Privolix.Framework
             adapter.Connection.ConnectionString = LocalStoreWrapper.m_LocalStoreConnectionString;
             UsersTableAdapter hiddenAdapter = new UsersTableAdapter();
             hiddenAdapter.Connection.ConnectionString = LocalStoreWrapper.m_HiddenStoreConnectionString;
-            string publicGuidString = adapter.GetGuidForUser(userContext.UserName);
-            string hiddenGuidString = hiddenAdapter.GetGuidForUser(userContext.UserName);
+            try
+            {
+                string publicGuidString = adapter.GetGuidForUser(userContext.UserName);
+                string hiddenGuidString = hiddenAdapter.GetGuidForUser(userContext.UserName);
 
-            bool shouldAddToPublic = false;
-            bool shouldAddToHidden = false;
-            // The visible store wins when it has a guid; the hidden store only supplies the guid
-            // when the visible one lost it, so a user keeps the same id after one database is
-            // restored.
-            if (!string.IsNullOrEmpty(publicGuidString))
-            {
-                userContext.UserId = FrameworkConstants.ConvertStringToGuid(publicGuidString);
-            }
-            else
-            {
-                shouldAddToPublic = true;
-                if (string.IsNullOrEmpty(hiddenGuidString))
+                bool shouldAddToPublic = false;
+                bool shouldAddToHidden = false;
+                // The visible store wins when it has a guid; the hidden store only supplies the guid
+                // when the visible one lost it, so a user keeps the same id after one database is
+                // restored.
+                if (!string.IsNullOrEmpty(publicGuidString))
                 {
-                    // Neither store knows this user name, so a new id is made and written to both
-                    // below.
-                    userContext.UserId = Guid.NewGuid();
+                    userContext.UserId = FrameworkConstants.ConvertStringToGuid(publicGuidString);
                 }
                 else
                 {
-                    userContext.UserId = FrameworkConstants.ConvertStringToGuid(hiddenGuidString);
+                    shouldAddToPublic = true;
+                    if (string.IsNullOrEmpty(hiddenGuidString))
+                    {
+                        // Neither store knows this user name, so a new id is made and written to both
+                        // below.
+                        userContext.UserId = Guid.NewGuid();
+                    }
+                    else
+                    {
+                        userContext.UserId = FrameworkConstants.ConvertStringToGuid(hiddenGuidString);
+                    }
                 }
-            }
 
-            // Checked apart from the visible result so a user found only in the visible store is
-            // copied back into the hidden store.
-            if (string.IsNullOrEmpty(hiddenGuidString))
-            {
-                shouldAddToHidden = true;
-            }
+                // Checked apart from the visible result so a user found only in the visible store is
+                // copied back into the hidden store.
+                if (string.IsNullOrEmpty(hiddenGuidString))
+                {
+                    shouldAddToHidden = true;
+                }
 
-            // Inserts happen after the id is settled so both stores get the same guid string.
-            if (shouldAddToPublic)
-            {
-                adapter.InsertUser(FrameworkConstants.ConvertGuidToString(userContext.UserId), userContext.UserName, string.Empty);
-            }
-            if (shouldAddToHidden)
-            {
-                hiddenAdapter.InsertUser(FrameworkConstants.ConvertGuidToString(userContext.UserId), userContext.UserName, string.Empty);
-            }
+                // Inserts happen after the id is settled so both stores get the same guid string.
+                if (shouldAddToPublic)
+                {
+                    adapter.InsertUser(FrameworkConstants.ConvertGuidToString(userContext.UserId), userContext.UserName, string.Empty);
+                }
+                if (shouldAddToHidden)
+                {
+                    hiddenAdapter.InsertUser(FrameworkConstants.ConvertGuidToString(userContext.UserId), userContext.UserName, string.Empty);
+                }
 
-            adapter.Dispose();
-            hiddenAdapter.Dispose();
+            }
+            finally
+            {
+                adapter.Dispose();
+                hiddenAdapter.Dispose();
+            }
         }
 
         internal static FrameworkSettings LoadSettings()
@@ -82,6 +88,7 @@ namespace Privolix.Framework
             SettingsTableAdapter adapter = new SettingsTableAdapter();
             adapter.Connection.ConnectionString = LocalStoreWrapper.m_LocalStoreConnectionString;
             string encryptedSettingsString = adapter.GetSettingsString();
+            adapter.Dispose();
             // An empty visible settings string falls back to the hidden copy before defaults are
             // made.
             if (string.IsNullOrEmpty(encryptedSettingsString))
@@ -711,9 +718,8 @@ namespace Privolix.Framework
             using (MessagesTableAdapter adapter = new MessagesTableAdapter())
             {
                 adapter.Connection.ConnectionString = LocalStoreWrapper.m_LocalStoreConnectionString;
-                // The direction argument is not written; every message is inserted with true, and
-                // its object is serialized without encryption.
-                adapter.InsertMessage(FrameworkConstants.ConvertGuidToString(message.MessageId), FrameworkConstants.SerializeClassToString(message), FrameworkConstants.ConvertGuidToString(message.FromUser), true);
+                // The message object is serialized without encryption.
+                adapter.InsertMessage(FrameworkConstants.ConvertGuidToString(message.MessageId), FrameworkConstants.SerializeClassToString(message), FrameworkConstants.ConvertGuidToString(message.FromUser), messageDirection);
             }
         }
 
@@ -744,9 +750,7 @@ namespace Privolix.Framework
             using (MessagesTableAdapter adapter = new MessagesTableAdapter())
             {
                 adapter.Connection.ConnectionString = LocalStoreWrapper.m_LocalStoreConnectionString;
-                // All messages are read regardless of direction, unlike the count and delete
-                // methods.
-                using (LocalStoreDataSet.MessagesDataTable dataTable = adapter.GetData())
+                using (LocalStoreDataSet.MessagesDataTable dataTable = adapter.GetDataByDirection(messageDirection))
                 {
                     ArrayList messageList = new ArrayList();
                     for (int index = 0; index < dataTable.Rows.Count; index++)

@@ -35,7 +35,19 @@ namespace Privolix.Framework
         /// </summary>
         /// <param name="info">The System.Runtime.Serialization.SerializationInfo that holds the serialized object data about the exception being thrown.</param>
         /// <param name="context">The System.Runtime.Serialization.StreamingContext that contains contextual information about the source or destination.</param>
-        protected RequestForServerInteractionRefusedException( SerializationInfo info, StreamingContext context ) : base( info, context ) { }
+        protected RequestForServerInteractionRefusedException( SerializationInfo info, StreamingContext context ) : base( info, context )
+        {
+            m_Reason = (InteractionDeclined)info.GetValue( "Reason", typeof( InteractionDeclined ) );
+        }
+
+        /// <summary>
+        /// Writes the reason with the exception's serialized data.
+        /// </summary>
+        public override void GetObjectData( SerializationInfo info, StreamingContext context )
+        {
+            base.GetObjectData( info, context );
+            info.AddValue( "Reason", m_Reason );
+        }
 
         /// <summary>
         /// Initializes a new instance of the RequestForServerInteractionRefusedException class with the given reason. 

@@ -77,13 +77,14 @@ namespace Privolix.Framework
 		}
 
 		/// <summary>
-		/// Serialization property that gets compressed packet hash byte array
+		/// Serialization property that gets or sets compressed packet hash byte array
 		/// </summary>
 		[XmlElement("CHV")]
 		[Obfuscation(StripAfterObfuscation = true, Exclude = true, ApplyToMembers = false, Feature = "renaming")]
 		public byte[] CompressedHashValue
 		{
 			get { return m_CompressedHashValue; }
+			set { m_CompressedHashValue = value; }
 		}
 
 		/// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Privolix.Framework;
 using Xunit;
 
@@ -113,6 +114,22 @@ namespace Privolix.Tests.Framework
                 UserLicense kept = (UserLicense)FrameworkConstants.DeserializeClass(FrameworkConstants.DecryptString(rows[1].LicenseFile), typeof(UserLicense));
                 Assert.Equal(-1, kept.NumberOfLaunchesRemaining);
             }
+        }
+
+        [Fact]
+        public void MessagesAreKeptByDirection()
+        {
+            TestStore.NewController();
+            UserMessage outgoing = new UserMessage();
+            UserMessage incoming = new UserMessage();
+            LocalStoreWrapper.InsertMessage(outgoing, true);
+            LocalStoreWrapper.InsertMessage(incoming, false);
+
+            Assert.Equal(incoming.MessageId, LocalStoreWrapper.GetEnqueudMessages(false).Single().MessageId);
+            Assert.Equal(1, LocalStoreWrapper.GetCountOfMessages(false));
+            LocalStoreWrapper.DeleteMessagesByDirection(false);
+            Assert.Empty(LocalStoreWrapper.GetEnqueudMessages(false));
+            Assert.Equal(outgoing.MessageId, LocalStoreWrapper.GetEnqueudMessages(true).Single().MessageId);
         }
 
         [Fact]

@@ -2,10 +2,12 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Windows.Forms;
 using Privolix.Framework;
 using Privolix.Framework.UserControls;
 using Privolix.Framework.Updates;
+using Privolix.Framework.WinForms;
 using Xunit;
 
 namespace Privolix.Tests.Framework
@@ -104,6 +106,8 @@ namespace Privolix.Tests.Framework
                 UpdateDefinition update = ServeAndCheck(controller, server, content);
                 Assert.Contains(update.UpdateFiles.SelectMany(f => f.Packets), p => p.Compressed);
                 Assert.Contains(update.UpdateFiles.SelectMany(f => f.Packets), p => !p.Compressed);
+                UpdatePacket served = server.Server.Updates.Single().UpdateFiles.SelectMany(f => f.Packets).First(p => p.Compressed);
+                Assert.Equal(served.CompressedHashValue, update.GetPacket(served.PacketGuid).CompressedHashValue);
 
                 UserControlDownloader downloader = Download(form, controller, update);
 
@@ -129,6 +133,8 @@ namespace Privolix.Tests.Framework
                 form.Show();
                 downloader.DownloadUpdate(controller, update);
                 Find<Button>(downloader, "m_ButtonPause").PerformClick();
+                // Resume can't be clicked before the paused run has stopped.
+                Find<Button>(downloader, "m_ButtonResume").PerformClick();
                 TestServer.PumpUntil(() => !downloader.IsCurrentlyDownloading);
                 Application.DoEvents();
 
@@ -188,6 +194,33 @@ namespace Privolix.Tests.Framework
             }
         }
 
+        [Fact]
+        public void DownloadSharedWithAnotherProcessIsCompleteOnlyOnceEveryFileIs()
+        {
+            FrameworkController controller = TestStore.NewController();
+            using (TestServer server = new TestServer())
+            using (Form form = new Form())
+            {
+                UpdateDefinition update = ServeAndCheck(controller, server, TestServer.Content(UpdateServer.UpdateServer.PacketSize * 3, false));
+                LocalStoreWrapper.EnsureUpdateDefinitionExistsInLocalStore(update);
+                using (Process other = Process.Start("sleep", "60"))
+                {
+                    // Another running process has reserved a packet of the first file.
+                    TestStore.Execute(TestStore.VisibleStorePath, "UPDATE DownloadPackets SET StartedByProcess = " + other.Id
+                        + " WHERE PacketGuid = '" + FrameworkConstants.ConvertGuidToString(update.UpdateFiles[0].Packets[0].PacketGuid) + "'");
+                    Download(form, controller, update);
+                    Assert.True(LocalStoreWrapper.IsFileDownloadMarkedAsComplete(update.UpdateFiles.Last().FileGuid));
+                    Assert.False(LocalStoreWrapper.IsDownloadComplete(update.UpdateGuid));
+                    other.Kill();
+                    other.WaitForExit();
+                }
+
+                // The packet it held is freed and fetched; the file merged before stays complete.
+                Download(form, controller, update);
+                Assert.True(LocalStoreWrapper.IsDownloadComplete(update.UpdateGuid));
+            }
+        }
+
         private static UpdateDefinition DownloadUpdater(FrameworkController controller, TestServer server, string productFolder)
         {
             Directory.CreateDirectory(productFolder);
@@ -233,6 +266,72 @@ namespace Privolix.Tests.Framework
         }
 
         [Fact]
+        public void MsiUpdateThatFailsIsNotMarkedInstalled()
+        {
+            FrameworkController controller = TestStore.NewController();
+            using (TestServer server = new TestServer())
+            using (Form form = new Form())
+            {
+                int exitCode = 67;
+                server.AddFile(m_Product, "2.0", "setup.msi", Encoding.ASCII.GetBytes("#!/bin/sh\nexit " + exitCode + "\n"));
+                server.Start(controller);
+                CheckForUpdatesParameter parameter = new CheckForUpdatesParameter();
+                parameter.AddProduct(m_Product, new Version(1, 0));
+                UpdateDefinition update = controller.CheckForUpdates(parameter)[0];
+                Download(form, controller, update);
+                // Windows runs an MSI through its file type; here the script runs itself.
+                string downloaded = Path.Combine(controller.GetUpdateDownloadFolder(m_Product, update.UpdateGuid), FrameworkConstants.ConvertGuidToString(update.UpdateFiles[0].FileGuid));
+                Process.Start("chmod", "+x \"" + downloaded + "\"").WaitForExit();
+
+                Exception failed = Assert.ThrowsAny<Exception>(() => UpdateInstaller.InstallUpdate(controller, update));
+                Assert.Contains("exit code " + exitCode, failed.Message);
+                Assert.Equal(update.UpdateGuid, LocalStoreWrapper.GetDownloadsThatHaveCompletedAndNotInstalled().Single().UpdateGuid);
+            }
+        }
+
+        [Fact]
+        public void UpdateThatFailsToInstallIsReportedAsFailed()
+        {
+            FrameworkController controller = TestStore.NewController();
+            // Its files were never downloaded.
+            UpdateDefinition update = TestStore.NewUpdate(m_Product, new Version(2, 0), 1);
+            using (Dialogs dialogs = new Dialogs().ThenMessageBox())
+            using (FormAutoUpdater form = new FormAutoUpdater(controller, new UpdateDefinition[] { update }, null))
+            {
+                form.Show();
+                TestServer.PumpUntil(() => !form.Visible);
+                Assert.Contains("Error running update", dialogs.Seen.Single());
+            }
+        }
+
+        private static UserControlProductStatus ShowProductStatus(Form form, FrameworkController controller)
+        {
+            UserControlProductStatus status = new UserControlProductStatus();
+            form.Controls.Add(status);
+            form.Show();
+            status.FillInProductStatus(controller);
+            return status;
+        }
+
+        [Fact]
+        public void ProductStatusMarksTheProductsWhenTheServerCantBeContacted()
+        {
+            FrameworkController controller = TestStore.NewController();
+            using (TestServer server = new TestServer())
+            using (Form form = new Form())
+            using (Dialogs dialogs = new Dialogs().ThenMessageBox())
+            {
+                server.Start(controller).Dispose();
+                UserControlProductStatus status = ShowProductStatus(form, controller);
+                ListViewItem framework = Find<ListView>(status, "m_ListViewProducts").Items[0];
+                TestServer.PumpUntil(() => framework.SubItems[2].Text != "Checking Server...");
+
+                Assert.Equal("NA", framework.SubItems[2].Text);
+                Assert.Contains("Couldn't contact the server", dialogs.Seen.Single());
+            }
+        }
+
+        [Fact]
         public void ProductStatusShowsTheStoresProductsAndTheServersLatestVersion()
         {
             FrameworkController controller = TestStore.NewController();
@@ -240,10 +339,7 @@ namespace Privolix.Tests.Framework
             using (Form form = new Form())
             {
                 UpdateDefinition update = DownloadUpdater(controller, server, Path.GetFullPath("Product"));
-                UserControlProductStatus status = new UserControlProductStatus();
-                form.Controls.Add(status);
-                form.Show();
-                status.FillInProductStatus(controller);
+                UserControlProductStatus status = ShowProductStatus(form, controller);
                 ListView products = Find<ListView>(status, "m_ListViewProducts");
                 ListViewItem product = products.Items[FrameworkConstants.ConvertGuidToString(m_Product)];
                 TestServer.PumpUntil(() => product.SubItems[2].Text != "Checking Server...");
@@ -260,6 +356,25 @@ namespace Privolix.Tests.Framework
                 Assert.Equal("2.0", updates.Items[0].Text);
                 Assert.Equal("Yes", updates.Items[0].SubItems[1].Text);
                 Assert.Equal(string.Empty, updates.Items[0].SubItems[2].Text);
+
+                // Picking another product empties the updates list; Install then does nothing.
+                updates.Items[0].Selected = true;
+                Application.DoEvents();
+                Button install = Find<Button>(status, "m_ButtonInstall");
+                Assert.True(install.Enabled);
+                framework.Selected = true;
+                Application.DoEvents();
+                Assert.Empty(updates.Items);
+                using (Dialogs dialogs = new Dialogs().ThenMessageBox())
+                {
+                    install.PerformClick();
+                    product.Selected = true;
+                    Application.DoEvents();
+                    updates.Items[0].Selected = true;
+                    Application.DoEvents();
+                    install.PerformClick();
+                    Assert.EndsWith("Update complete.", dialogs.Seen.Single());
+                }
             }
         }
 

@@ -392,9 +392,9 @@ namespace Privolix.Framework.LocalStore.LocalStoreDataSetTableAdapters
 
     internal sealed class MessagesTableAdapter : LocalStoreTableAdapter
     {
-        internal LocalStoreDataSet.MessagesDataTable GetData()
+        internal LocalStoreDataSet.MessagesDataTable GetDataByDirection(bool direction)
         {
-            return this.Fill(new LocalStoreDataSet.MessagesDataTable(), "SELECT MessageId, MessageObject, FromUser, Direction FROM Messages");
+            return this.Fill(new LocalStoreDataSet.MessagesDataTable(), "SELECT MessageId, MessageObject, FromUser, Direction FROM Messages WHERE Direction = @p0", direction);
         }
 
         internal int InsertMessage(string messageId, string messageObject, string fromUser, bool direction)

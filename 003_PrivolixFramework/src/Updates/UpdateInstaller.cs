@@ -13,6 +13,7 @@ namespace Privolix.Framework.Updates
 	internal class UpdateInstaller
 	{
         private const string m_ErrorRunningMsiPackage = "Error running MSI \"{0}\"";
+        private const string m_MsiPackageFailed = "MSI \"{0}\" ended with exit code {1}";
         private const string m_RunningMsiPackage = "Installing package {0}\nusing {1}";
         private const string m_MsiArguments = "REINSTALLMODE=a /norestart /passive /Le \"{0}\" TARGETDIR=\"{1}\"";
         private const string m_InstallLogFileName = "UpdateLog_{0}.txt";
@@ -128,12 +129,20 @@ namespace Privolix.Framework.Updates
 
                 string args = string.Format(CultureInfo.CurrentCulture, m_MsiArguments, logFilePath, currentFolder);
 
-                Process msiProc = Process.Start(msiToRun, args);
-                if (waitForMsi)
+                using (Process msiProc = Process.Start(msiToRun, args))
                 {
-                    msiProc.WaitForExit();
+                    if (waitForMsi)
+                    {
+                        msiProc.WaitForExit();
+                        // 0 is success and 3010 success with a restart needed (suppressed by
+                        // /norestart); any other code leaves the update not installed.
+                        if (msiProc.ExitCode != 0 && msiProc.ExitCode != 3010)
+                        {
+                            throw new InvalidOperationException(string.Format(CultureInfo.CurrentCulture, m_MsiPackageFailed, msiToRun, msiProc.ExitCode));
+                        }
+                    }
+                    return msiProc.Id;
                 }
-                return msiProc.Id;
             }
             catch (Exception excep)
             {

@@ -47,8 +47,8 @@ namespace Privolix.Framework.UserControls
 
         private void ButtonResume_Click(object sender, EventArgs e)
         {
-            // DownloadUpdate does nothing while the worker is still busy, so a resume clicked
-            // before the paused run has stopped starts no new run.
+            // Enabled only once the paused run has stopped (see RunWorkerCompleted), as
+            // DownloadUpdate does nothing while the worker is still busy.
             this.DownloadUpdate(
                 this.m_CurrentController, this.m_CurrentUpdate);
 
@@ -64,7 +64,7 @@ namespace Privolix.Framework.UserControls
             // the local store and are counted again by GetNumberOfPacketsCompleted on the next
             // run.
             this.m_ThreadDownloader.CancelAsync();
-            this.m_ButtonResume.Enabled = true;
+            this.m_ButtonResume.Enabled = false;
             this.m_ButtonPause.Enabled = false;
         }
 
@@ -75,6 +75,10 @@ namespace Privolix.Framework.UserControls
                 this.m_ButtonCancel.Enabled = false;
                 this.m_ButtonPause.Enabled = false;
                 this.m_ButtonResume.Enabled = false;
+            }
+            else
+            {
+                this.m_ButtonResume.Enabled = true;
             }
 
             // DoWork catches every exception, so e.Error stays null and the last status text is
@@ -153,10 +157,11 @@ namespace Privolix.Framework.UserControls
             // packet reports 4 of 8.
             int BasePacketCount = 0;
 
-            bool DownloadIsCompleted;
+            // Any file still missing packets leaves the whole update incomplete; a file already
+            // merged in an earlier run counts as complete.
+            bool DownloadIsCompleted = true;
             foreach (UpdateFile File in Update.UpdateFiles)
             {
-                DownloadIsCompleted = true;
                 if (!LocalStoreWrapper.IsFileDownloadMarkedAsComplete(File.FileGuid))
                 {
                     if (LocalStoreWrapper.GetNumberOfIncompletePackets(File.FileGuid) == 0)
@@ -174,16 +179,10 @@ namespace Privolix.Framework.UserControls
                         DownloadIsCompleted = false;
                     }
                 }
-                else
-                {
-                    DownloadIsCompleted = false;
-                }
-
-                // Written once per file, so the stored value is the one from the last file in
-                // UpdateFiles.
-                LocalStoreWrapper.SetUpdateDownloadAsCompleted(
-                    Update.UpdateGuid, DownloadIsCompleted);
             }
+
+            LocalStoreWrapper.SetUpdateDownloadAsCompleted(
+                Update.UpdateGuid, DownloadIsCompleted);
         }
         
 
@@ -394,7 +393,7 @@ namespace Privolix.Framework.UserControls
 
                     TextDescription = String.Format(CultureInfo.CurrentCulture,
                                                     Resources.UserControlMessageDownloadingPackets,
-                                                    (PacketsReceived + 1),
+                                                    PacketsReceived,
                                                     totalNumberOfPackets);
                 }
 

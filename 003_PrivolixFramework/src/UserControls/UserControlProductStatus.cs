@@ -146,14 +146,14 @@ namespace Privolix.Framework.UserControls
             // Cleared before the null check, so a failed check leaves no entries from an earlier
             // run.
             m_UpdatesAvailable.Clear();
-            // DoWork swallows its exceptions, so a failed server call arrives here as a null
-            // Result.
-            if( e.Result == null )
-            {
-                return;
-            }
-
             UpdateDefinition[] updates = (UpdateDefinition[])e.Result;
+            // DoWork swallows its exceptions, so a failed server call arrives here, on the UI
+            // thread, as a null Result: the user is told, and every product row is marked NA.
+            if( updates == null )
+            {
+                MessageBox.Show( this.ParentForm, "Couldn't contact the server to check for product updates.", this.ParentForm.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning );
+                updates = new UpdateDefinition[0];
+            }
 
             // Hash table the products we show so we don't have to do so many lookups
             Hashtable productGuidToListViewItemMap = new Hashtable();
@@ -209,8 +209,8 @@ namespace Privolix.Framework.UserControls
             }
             catch( Exception ex )
             {
+                // Result stays null; the completed handler tells the user.
                 FrameworkController.Logging.LogException( "Error checking for updates.", ex );
-                MessageBox.Show( this.ParentForm, "Couldn't contact the server to check for product updates.", this.ParentForm.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning );
             }
         }
 
@@ -357,6 +357,10 @@ namespace Privolix.Framework.UserControls
             {
                 // Check to see if this is a download
                 UpdateDefinition selectedUpdate = SelectedUpdate;
+                if( selectedUpdate == null )
+                {
+                    return;
+                }
 
                 string productName;
                 Version currentVersion;

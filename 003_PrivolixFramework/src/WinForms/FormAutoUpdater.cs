@@ -67,28 +67,30 @@ namespace Privolix.Framework.WinForms
 					// pids are skipped.
 					try
 					{
-						Process process = Process.GetProcessById(pid);
-						if (process != null && !process.HasExited)
+						using (Process process = Process.GetProcessById(pid))
 						{
-							string ProcessName = process.MainWindowTitle;
-							// Processes without a main window have an empty title, so the process
-							// name is shown instead.
-							if (string.IsNullOrEmpty(ProcessName))
+							if (process != null && !process.HasExited)
 							{
-								ProcessName = process.ProcessName;
+								string ProcessName = process.MainWindowTitle;
+								// Processes without a main window have an empty title, so the process
+								// name is shown instead.
+								if (string.IsNullOrEmpty(ProcessName))
+								{
+									ProcessName = process.ProcessName;
+								}
+
+								string state = string.Format(
+									System.Globalization.CultureInfo.CurrentCulture,
+									"Waiting for \"{0}\" to close...",
+									ProcessName
+									);
+
+								argument.Worker.ReportProgress(0, state);
+
+								// Blocks the worker until the process exits; cancellation is checked
+								// only between pids.
+								process.WaitForExit();
 							}
-
-							string state = string.Format(
-								System.Globalization.CultureInfo.CurrentCulture,
-								"Waiting for \"{0}\" to close...",
-								ProcessName
-								);
-
-							argument.Worker.ReportProgress(0, state);
-
-							// Blocks the worker until the process exits; cancellation is checked
-							// only between pids.
-							process.WaitForExit();
 						}
 					}
 					catch (Exception)
@@ -145,9 +147,19 @@ namespace Privolix.Framework.WinForms
 
 		private void m_ThreadUpdater_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
+			// An install that threw ends the work with e.Error set, and is reported as failed.
+			if (e.Error != null)
+			{
+				MessageBox.Show(
+					"Error running update: " + e.Error.Message,
+					this.Text,
+					MessageBoxButtons.OK,
+					MessageBoxIcon.Error
+					);
+			}
 			// CancellationPending stays true after CancelAsync, so the message appears only when
 			// no cancel was requested.
-			if (!m_ThreadUpdater.CancellationPending)
+			else if (!m_ThreadUpdater.CancellationPending)
 			{
 				MessageBox.Show(
 					"Update completed!",
