@@ -258,7 +258,7 @@ namespace Privolix.PowerPoint.AddIn
         /// callout formatting code as well.
         /// </summary>
         /// <param name="control"></param>
-        public void OnPaste(Office.IRibbonControl control, bool cancelDefault)
+        public void OnPaste(Office.IRibbonControl control, ref bool cancelDefault)
         {
             // Paste must run before formatting, so that FormatPictureOnSlide acts on what was just
             // pasted.
@@ -426,9 +426,15 @@ namespace Privolix.PowerPoint.AddIn
             int width = (int)s.Width;
             int height = (int)g.MeasureString("  ", f).Height;
 
+            // The font, the measuring Graphics and the 1x1 bitmap are released once measured.
+            g.Dispose();
+            f.Dispose();
+            Bitmap measuringBitmap = bmp;
+
             // Create the actual bitmap
-            bmp = new Bitmap(bmp, new Size(width, height));
-            // The Graphics object must be recreated because the previous one still draws on the
+            bmp = new Bitmap(measuringBitmap, new Size(width, height));
+            measuringBitmap.Dispose();
+            // The Graphics object must be recreated because the previous one drew on the
             // discarded 1x1 bitmap.
             g = Graphics.FromImage(bmp);
 
@@ -448,7 +454,9 @@ namespace Privolix.PowerPoint.AddIn
             g.Flush();
 
             img = ImageConverter.Convert(bmp);
-
+            // The picture holds its own copy of the bitmap.
+            g.Dispose();
+            bmp.Dispose();
 
             return img;
         }

@@ -170,9 +170,10 @@ namespace Microsoft.Office.Interop.PowerPoint
         {
             Shapes shapes = ((Slide)this.Slide).Shapes;
             Shape pasted;
-            if (Clipboard.ContainsImage())
+            // Mono says another program's text is an image too, and then gives no image.
+            Image image = Clipboard.ContainsImage() ? Clipboard.GetImage() : null;
+            if (image != null)
             {
-                Image image = Clipboard.GetImage();
                 pasted = shapes.Add(MsoShapeType.msoPicture, null, 0, 0, image.Width, image.Height);
             }
             else if (Clipboard.ContainsText())

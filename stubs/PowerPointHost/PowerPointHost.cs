@@ -99,7 +99,21 @@ namespace PowerPointHost
                 }
                 else if (name == "command")
                 {
-                    this.Call((string)element.Attribute("onAction"), control, false);
+                    // A repurposed command's own action runs too, unless its callback sets the
+                    // cancelDefault it is handed by reference.
+                    object[] arguments = { control, false };
+                    this.Call((string)element.Attribute("onAction"), arguments);
+                    try
+                    {
+                        if (!(bool)arguments[1] && control.Id == "Paste")
+                        {
+                            this.Application.ActiveWindow.View.Paste();
+                        }
+                    }
+                    catch (InvalidOperationException exception)
+                    {
+                        this.Output.WriteLine(control.Id + " failed: " + exception.Message);
+                    }
                 }
                 else
                 {

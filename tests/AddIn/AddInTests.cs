@@ -233,9 +233,13 @@ namespace Privolix.Tests.AddIn
             this.UseProduct();
             Clipboard.SetText("pasted text");
             this.Press("ImagePaste");
+            Shapes shapes = ((Slide)this.PowerPoint.ActiveWindow.View.Slide).Shapes;
+            int before = shapes.Count;
             this.Press("Paste");
             Shape pasted = this.PowerPoint.ActiveWindow.Selection.ShapeRange[1];
             Assert.Equal("pasted text", pasted.TextFrame.TextRange.Text);
+            // The add-in's paste replaces PowerPoint's own, so the clipboard is pasted once.
+            Assert.Equal(before + 1, shapes.Count);
         }
 
         [Fact]
