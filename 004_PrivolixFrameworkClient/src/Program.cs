@@ -90,7 +90,8 @@ namespace Privolix.Framework.Client
                         // in that case.
                         m_AutoDownloadEnabled = Array.IndexOf(arguments, STR_ArgumentAutoDownload) > -1;
                         CheckForUpdates(arguments);
-                        if (m_AutoDownloadEnabled)
+                        // Only a check that found updates has anything to download.
+                        if (m_AutoDownloadEnabled && m_UpdatesToDownload != null && m_UpdatesToDownload.Updates.Count > 0)
                         {
                             // Sender and args are not used by the handler, so null is passed for
                             // both.
@@ -276,7 +277,7 @@ namespace Privolix.Framework.Client
             }
             ClearNotificationIcons();
             DisposeAllOpenWindowForms();
-            CrossProcessCommunication.Startup();
+            CrossProcessCommunication.Shutdown();
             Application.Exit();
         }
 

@@ -160,6 +160,9 @@ namespace Privolix.Tests.Client
 
             this.RunClient(() => title = BalloonTitle, "/CHECKFORUPDATES", "/MP", Product(m_Product, "2.0"), "/CheckUpdNotify");
             Assert.Equal("No updates are available at this time", title);
+
+            // With nothing to download, auto-download shows no icon, so the client ends at once.
+            Assert.Equal(1, this.RunClient(() => { }, "/CHECKFORUPDATES", "/MP", Product(m_Product, "2.0"), "/AutoDownload"));
         }
 
         [Fact]
@@ -305,6 +308,8 @@ namespace Privolix.Tests.Client
                 TestServer.PumpUntil(() => !Icon.Visible);
             }, "/CHECKFORUPDATES", "/MP", Product(m_Product, "1.0"));
             Assert.True(visibleBefore);
+            // The client's exit stops it listening for other clients.
+            Assert.Null(typeof(CrossProcessCommunication).GetField("m_Watcher", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null));
         }
     }
 }

@@ -70,6 +70,21 @@ namespace Privolix.Framework.Products
             m_Watcher.EnableRaisingEvents = true;
         }
 
+        /// <summary>
+        /// Stops listening; a later Startup listens again.
+        /// </summary>
+        public static void Shutdown()
+        {
+            if (m_Watcher == null)
+            {
+                return;
+            }
+            m_Watcher.Dispose();
+            m_Watcher = null;
+            m_Invoker.Dispose();
+            m_Invoker = null;
+        }
+
         private static void Signal_Created(object sender, FileSystemEventArgs e)
         {
             string senderId = e.Name.Split('.')[0];
