@@ -198,9 +198,10 @@ namespace Privolix.PowerPoint.Products.ProductUpdates
 
                 try
                 {
-                    // File.Copy does not overwrite. A missing source or an existing backup of the
-                    // same name throws, the error is swallowed, and the file is skipped.
-                    File.Copy(filePath, backupFilePath);
+                    // A stale backup of the same name, left by an earlier failed update, is
+                    // overwritten. A missing source throws, the error is swallowed, and the file is
+                    // skipped.
+                    File.Copy(filePath, backupFilePath, true);
                 }
                 catch (Exception)
                 { }
