@@ -211,13 +211,12 @@ namespace Privolix.PowerPoint.Utils
         }
 
         /// <summary>
-        /// Produces name="value" with no escaping. For example, ("id", "btnText") gives
-        /// id="btnText". Values must therefore not contain a double quote, or the generated menu
-        /// XML breaks.
+        /// Produces name="value" with the value's XML characters escaped. For example, ("label",
+        /// "Q&A") gives label="Q&amp;A".
         /// </summary>
         static string BuildAttribute(string strName, string strValue)
         {
-            return (strName + ("=" + ('\"'.ToString() + (strValue + '\"'.ToString()))));
+            return (strName + ("=" + ('\"'.ToString() + (System.Security.SecurityElement.Escape(strValue) + '\"'.ToString()))));
         }
 
         /// <summary>
@@ -1101,25 +1100,25 @@ namespace Privolix.PowerPoint.Utils
         }
 
         /// <summary>
-        /// Returns the first open form whose runtime type equals FormType, or null. Each open form
-        /// is cast to SelectObjectsForm as it is enumerated.
+        /// Returns the first open form whose runtime type equals FormType, or null. Forms of other
+        /// types are passed over.
         /// </summary>
         public static SelectObjectsForm IsFormAlreadyOpen(Type FormType)
         {
-            foreach (SelectObjectsForm f in System.Windows.Forms.Application.OpenForms)
+            foreach (Form f in System.Windows.Forms.Application.OpenForms)
             {
                 if (f.GetType() == FormType)
-                    return f;
+                    return f as SelectObjectsForm;
             }
             return null;
         }
 
         public static SelectSimilarForm IsSimilarFormAlreadyOpen(Type FormType)
         {
-            foreach (SelectSimilarForm f in System.Windows.Forms.Application.OpenForms)
+            foreach (Form f in System.Windows.Forms.Application.OpenForms)
             {
                 if (f.GetType() == FormType)
-                    return f;
+                    return f as SelectSimilarForm;
             }
             return null;
         }

@@ -332,7 +332,11 @@ namespace Privolix.PowerPoint.Utils
             {
             }
             this.btnBack.Visible = true;
-            this.pnlTop.Controls.Clear();
+            // Disposing a control also removes it, so no view change leaves the old ones behind.
+            while (this.pnlTop.Controls.Count > 0)
+            {
+                this.pnlTop.Controls[0].Dispose();
+            }
             this.lblHeader.Text = "Return to main objects list";
             System.Windows.Forms.Button button = (System.Windows.Forms.Button)sender;
 
@@ -396,7 +400,11 @@ namespace Privolix.PowerPoint.Utils
             catch (System.Exception)
             {
             }
-            this.pnlTop.Controls.Clear();
+            // Disposing a control also removes it, so no view change leaves the old ones behind.
+            while (this.pnlTop.Controls.Count > 0)
+            {
+                this.pnlTop.Controls[0].Dispose();
+            }
             this.LoadControls(this.shapeList);
         }
     }

@@ -182,7 +182,13 @@ namespace Privolix.PowerPoint.Utils
                 int textWidth = (int)textSize.Width;
                 int textHeight = (int)graphics.MeasureString("  ", font).Height;
                 
-                bmp = new Drawing.Bitmap(bmp, new Drawing.Size(textWidth, textHeight));
+                // The measuring font, Graphics and 1x1 bitmap are released; the swatch stays with
+                // the checkbox.
+                graphics.Dispose();
+                font.Dispose();
+                Drawing.Bitmap measuringBitmap = bmp;
+                bmp = new Drawing.Bitmap(measuringBitmap, new Drawing.Size(textWidth, textHeight));
+                measuringBitmap.Dispose();
 
                 graphics = Drawing.Graphics.FromImage(bmp);
 
@@ -191,6 +197,7 @@ namespace Privolix.PowerPoint.Utils
                 Drawing.Color color = Drawing.ColorTranslator.FromOle(int.Parse(obj.AttributeType));
                 graphics.Clear(color);
                 graphics.Flush();
+                graphics.Dispose();
 
                 chk.Image = bmp;
                 chk.ImageAlign = Drawing.ContentAlignment.MiddleLeft;

@@ -117,6 +117,8 @@ namespace Privolix.Tests.AddIn
             this.Press("dynObjectList");
             this.Press("btnSelectObjectsDialog");
             SelectObjectsForm form = System.Windows.Forms.Application.OpenForms.OfType<SelectObjectsForm>().Single();
+            Assert.Same(form, OfficeUtils.IsFormAlreadyOpen(typeof(SelectObjectsForm)));
+            Assert.Null(OfficeUtils.IsSimilarFormAlreadyOpen(typeof(SelectSimilarForm)));
 
             CheckBox textBox = (CheckBox)form.Controls.Find("chkTextBox", true)[0];
             textBox.Checked = true;
@@ -181,6 +183,8 @@ namespace Privolix.Tests.AddIn
             this.Press("dynSimilarList");
             this.Press("btnSelectSimilarDialog");
             SelectSimilarForm form = System.Windows.Forms.Application.OpenForms.OfType<SelectSimilarForm>().Single();
+            Assert.Same(form, OfficeUtils.IsSimilarFormAlreadyOpen(typeof(SelectSimilarForm)));
+            Assert.Null(OfficeUtils.IsFormAlreadyOpen(typeof(SelectObjectsForm)));
             CheckBox georgia = (CheckBox)form.Controls.Find("chkFontNameGeorgia", true)[0];
             georgia.Checked = true;
             form.chkObject_Click(georgia, EventArgs.Empty);
