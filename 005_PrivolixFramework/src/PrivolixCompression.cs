@@ -13,9 +13,10 @@ namespace Privolix.Framework
             {
                 // Expects raw Deflate data without a zlib or gzip header, as CompressBytes
                 // produces.
-                DeflateStream ds = new DeflateStream(msIn, CompressionMode.Decompress);
-
-                return ReadAllBytesFromStream(ds);
+                using (DeflateStream ds = new DeflateStream(msIn, CompressionMode.Decompress))
+                {
+                    return ReadAllBytesFromStream(ds);
+                }
             }
         }
 
