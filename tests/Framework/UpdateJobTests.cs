@@ -266,26 +266,33 @@ namespace Privolix.Tests.Framework
         }
 
         [Fact]
-        public void MsiUpdateThatFailsIsNotMarkedInstalled()
+        public void InstallsThatFailAreNotMarkedInstalled()
         {
             FrameworkController controller = TestStore.NewController();
+            Guid unverified = Guid.NewGuid();
             using (TestServer server = new TestServer())
             using (Form form = new Form())
             {
                 int exitCode = 67;
                 server.AddFile(m_Product, "2.0", "setup.msi", Encoding.ASCII.GetBytes("#!/bin/sh\nexit " + exitCode + "\n"));
+                server.AddFile(unverified, "2.0", "SampleUpdate.dll", File.ReadAllBytes(TestServer.UpdaterAssemblyFile("2.0", false)));
                 server.Start(controller);
                 CheckForUpdatesParameter parameter = new CheckForUpdatesParameter();
                 parameter.AddProduct(m_Product, new Version(1, 0));
-                UpdateDefinition update = controller.CheckForUpdates(parameter)[0];
-                Download(form, controller, update);
+                parameter.AddProduct(unverified, new Version(1, 0));
+                UpdateDefinition[] updates = controller.CheckForUpdates(parameter);
+                UpdateDefinition msi = updates.Single(u => u.ProductGuid == m_Product);
+                Download(form, controller, msi);
+                Download(form, controller, updates.Single(u => u.ProductGuid == unverified));
                 // Windows runs an MSI through its file type; here the script runs itself.
-                string downloaded = Path.Combine(controller.GetUpdateDownloadFolder(m_Product, update.UpdateGuid), FrameworkConstants.ConvertGuidToString(update.UpdateFiles[0].FileGuid));
+                string downloaded = Path.Combine(controller.GetUpdateDownloadFolder(m_Product, msi.UpdateGuid), FrameworkConstants.ConvertGuidToString(msi.UpdateFiles[0].FileGuid));
                 Process.Start("chmod", "+x \"" + downloaded + "\"").WaitForExit();
 
-                Exception failed = Assert.ThrowsAny<Exception>(() => UpdateInstaller.InstallUpdate(controller, update));
+                Exception failed = Assert.ThrowsAny<Exception>(() => UpdateInstaller.InstallUpdate(controller, msi));
                 Assert.Contains("exit code " + exitCode, failed.Message);
-                Assert.Equal(update.UpdateGuid, LocalStoreWrapper.GetDownloadsThatHaveCompletedAndNotInstalled().Single().UpdateGuid);
+                // An updater whose VerifyUpdate answers false fails its install too.
+                Assert.ThrowsAny<Exception>(() => UpdateInstaller.InstallUpdate(controller, updates.Single(u => u.ProductGuid == unverified)));
+                Assert.Equal(updates.Length, LocalStoreWrapper.GetDownloadsThatHaveCompletedAndNotInstalled().Length);
             }
         }
 

@@ -269,7 +269,11 @@ namespace Privolix.Framework.Updates
                     }
 
                     currentObject.PerformUpdate(productFolder);
-                    currentObject.VerifyUpdate(productFolder);
+                    // An update that fails its verification is not marked installed.
+                    if (!currentObject.VerifyUpdate(productFolder))
+                    {
+                        throw new InvalidOperationException("Update " + currentType.ToString() + " could not be verified.");
+                    }
                 }
             }
         }
