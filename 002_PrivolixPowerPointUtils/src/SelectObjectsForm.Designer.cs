@@ -319,6 +319,17 @@ namespace Privolix.PowerPoint.Utils
             OfficeUtils.InvertSelection(this.application);
         }
 
+        /// <summary>
+        /// Disposing a control also removes it, so no view change leaves the old ones behind.
+        /// </summary>
+        private void ClearPanel()
+        {
+            while (this.pnlTop.Controls.Count > 0)
+            {
+                this.pnlTop.Controls[0].Dispose();
+            }
+        }
+
         private void btnGroup_Click(object sender, System.EventArgs e)
         {
             try
@@ -332,11 +343,7 @@ namespace Privolix.PowerPoint.Utils
             {
             }
             this.btnBack.Visible = true;
-            // Disposing a control also removes it, so no view change leaves the old ones behind.
-            while (this.pnlTop.Controls.Count > 0)
-            {
-                this.pnlTop.Controls[0].Dispose();
-            }
+            this.ClearPanel();
             this.lblHeader.Text = "Return to main objects list";
             System.Windows.Forms.Button button = (System.Windows.Forms.Button)sender;
 
@@ -400,11 +407,7 @@ namespace Privolix.PowerPoint.Utils
             catch (System.Exception)
             {
             }
-            // Disposing a control also removes it, so no view change leaves the old ones behind.
-            while (this.pnlTop.Controls.Count > 0)
-            {
-                this.pnlTop.Controls[0].Dispose();
-            }
+            this.ClearPanel();
             this.LoadControls(this.shapeList);
         }
     }

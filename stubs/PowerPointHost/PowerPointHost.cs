@@ -103,16 +103,16 @@ namespace PowerPointHost
                     // cancelDefault it is handed by reference.
                     object[] arguments = { control, false };
                     this.Call((string)element.Attribute("onAction"), arguments);
-                    try
+                    if (!(bool)arguments[1] && control.Id == "Paste")
                     {
-                        if (!(bool)arguments[1] && control.Id == "Paste")
+                        try
                         {
                             this.Application.ActiveWindow.View.Paste();
                         }
-                    }
-                    catch (InvalidOperationException exception)
-                    {
-                        this.Output.WriteLine(control.Id + " failed: " + exception.Message);
+                        catch (InvalidOperationException exception)
+                        {
+                            this.Output.WriteLine(control.Id + " failed: " + exception.Message);
+                        }
                     }
                 }
                 else
