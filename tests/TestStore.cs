@@ -39,8 +39,11 @@ namespace Privolix.Tests
             get { return Path.Combine(FrameworkController.GetFrameworkFolder(), "Privolix.Store.dll"); }
         }
 
-        /// <summary>Runs SQL straight on a store file, as when a store loses its data.</summary>
-        internal static void Execute(string storePath, string sql)
+        /// <summary>
+        /// Runs SQL straight on a store file, as when a store loses its data; the values are its
+        /// parameters @p0, @p1, ...
+        /// </summary>
+        internal static void Execute(string storePath, string sql, params object[] values)
         {
             using (SqliteConnection connection = new SqliteConnection("Data Source=" + storePath))
             {
@@ -48,6 +51,10 @@ namespace Privolix.Tests
                 using (SqliteCommand command = connection.CreateCommand())
                 {
                     command.CommandText = sql;
+                    for (int index = 0; index < values.Length; index++)
+                    {
+                        command.Parameters.AddWithValue("@p" + index, values[index]);
+                    }
                     command.ExecuteNonQuery();
                 }
             }

@@ -99,10 +99,10 @@ namespace Privolix.Tests.Framework
             {
                 UserLicense license = new UserLicense();
                 license.NumberOfLaunchesRemaining = launch;
-                TestStore.Execute(TestStore.VisibleStorePath, string.Format(
-                    "INSERT INTO UserLicenses (UserGuid, ProductGuid, LicenseFile, Expires) VALUES ('{0}', '{1}', '{2}', '2030-01-01')",
+                TestStore.Execute(TestStore.VisibleStorePath,
+                    "INSERT INTO UserLicenses (UserGuid, ProductGuid, LicenseFile, Expires) VALUES (@p0, @p1, @p2, '2030-01-01')",
                     FrameworkConstants.ConvertGuidToString(user), FrameworkConstants.ConvertGuidToString(product),
-                    FrameworkConstants.SerializeAndEncryptClassToString(license)));
+                    FrameworkConstants.SerializeAndEncryptClassToString(license));
             }
 
             Assert.Equal(launches[0], LocalStoreWrapper.GetLicenseForUser(user, product).NumberOfLaunchesRemaining);

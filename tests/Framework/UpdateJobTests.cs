@@ -206,8 +206,8 @@ namespace Privolix.Tests.Framework
                 using (Process other = Process.Start("sleep", "60"))
                 {
                     // Another running process has reserved a packet of the first file.
-                    TestStore.Execute(TestStore.VisibleStorePath, "UPDATE DownloadPackets SET StartedByProcess = " + other.Id
-                        + " WHERE PacketGuid = '" + FrameworkConstants.ConvertGuidToString(update.UpdateFiles[0].Packets[0].PacketGuid) + "'");
+                    TestStore.Execute(TestStore.VisibleStorePath, "UPDATE DownloadPackets SET StartedByProcess = @p0 WHERE PacketGuid = @p1",
+                        other.Id, FrameworkConstants.ConvertGuidToString(update.UpdateFiles[0].Packets[0].PacketGuid));
                     Download(form, controller, update);
                     Assert.True(LocalStoreWrapper.IsFileDownloadMarkedAsComplete(update.UpdateFiles.Last().FileGuid));
                     Assert.False(LocalStoreWrapper.IsDownloadComplete(update.UpdateGuid));
