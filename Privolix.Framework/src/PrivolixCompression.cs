@@ -45,7 +45,7 @@ namespace Privolix.Framework
             {
                 intReadTotal = 0;
                 int intRead = 0;
-                byte[] bFromStream = new byte[1024];
+                byte[] bFromStream = new byte[INT_MaxBuffer];
                 while (true)
                 {
                     intRead = stream.Read(bFromStream, 0, INT_MaxBuffer);

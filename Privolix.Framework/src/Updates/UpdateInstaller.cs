@@ -63,7 +63,7 @@ namespace Privolix.Framework.Updates
         }
         private static string GenerateCurrentMsiBackupPath(UpdateDefinition currentUpdate, FrameworkController controller)
         {
-            string itemFolder = Path.Combine(FrameworkController.GetFrameworkFolder(), "Backup");
+            string itemFolder = Path.Combine(FrameworkController.GetFrameworkFolder(), FrameworkConstants.BackupFolderName);
             if (Directory.Exists(itemFolder) == false)
             {
                 Directory.CreateDirectory(itemFolder);
@@ -79,12 +79,12 @@ namespace Privolix.Framework.Updates
             if(currentProductVersion == null)
                 currentProductVersion=new Version(0,0); 
 
-            string msiDestination = Path.Combine(itemFolder,currentProductVersion.ToString() + ".MSI");
+            string msiDestination = Path.Combine(itemFolder,currentProductVersion.ToString() + FrameworkConstants.MsiExtensionText);
             int duplicateNumber=0;
             while (File.Exists(msiDestination))
             {
                 duplicateNumber= duplicateNumber+1;  
-                msiDestination = Path.Combine(itemFolder, currentProductVersion.ToString() +"_"+duplicateNumber.ToString() + ".MSI");
+                msiDestination = Path.Combine(itemFolder, currentProductVersion.ToString() +"_"+duplicateNumber.ToString() + FrameworkConstants.MsiExtensionText);
             }
             return msiDestination;
         }
@@ -163,7 +163,7 @@ namespace Privolix.Framework.Updates
                 {
                     ProcessMsiFile(currentFileLocation, currentUpdate, controller, waitForMsi);
                 }
-                else if (Path.GetExtension(currentFileLocation).ToUpper() == ".DLL")
+                else if (Path.GetExtension(currentFileLocation).ToUpper() == FrameworkConstants.DllExtensionText)
                 {
                     //If we're another format. See if we're a .DLL. We'll check if we have a class that is a subclass of PRIVOLIXProductUpdater, in which case we will run that class's DLL.
                     ProcessDownloadedAssembly(currentFileLocation, controller, currentUpdate);
@@ -286,7 +286,7 @@ namespace Privolix.Framework.Updates
         private static string GenerateCurrentProductBackupPath(UpdateDefinition currentUpdate, FrameworkController controller)
         {
             //Next try to generate the path of the current directory.
-            string backupFolder = Path.Combine(FrameworkController.GetFrameworkFolder(), "Backup");
+            string backupFolder = Path.Combine(FrameworkController.GetFrameworkFolder(), FrameworkConstants.BackupFolderName);
             if (Directory.Exists(backupFolder) == false)
             {
                 Directory.CreateDirectory(backupFolder);
@@ -317,11 +317,11 @@ namespace Privolix.Framework.Updates
         public static void LaunchUpdater(UpdateDefinition[] updatesToInstall, int processToWaitFor)
         {
             string managerLocation = BackupManagerApplication();
-            string managerArgs = String.Format(CultureInfo.CurrentCulture, "{0}={1} {2}={3}", "COMMAND", "UPDATE", "PID", processToWaitFor.ToString());
+            string managerArgs = String.Format(CultureInfo.CurrentCulture, "{0}={1} {2}={3}", FrameworkConstants.FrameworkManagerCommandArgument, FrameworkConstants.FrameworkManagerUpdateCommand, FrameworkConstants.FrameworkManagerWaitForProcessArgument, processToWaitFor.ToString());
 
             foreach (UpdateDefinition currentDef in updatesToInstall)
             {
-                managerArgs += String.Format(CultureInfo.CurrentCulture, " {0}=\"{1}\"","UGUID", currentDef.UpdateGuid.ToString());
+                managerArgs += String.Format(CultureInfo.CurrentCulture, " {0}=\"{1}\"", FrameworkConstants.FrameworkManagerUpdateGuid, currentDef.UpdateGuid.ToString());
             }
             Process.Start(managerLocation, managerArgs);
         }
@@ -329,13 +329,13 @@ namespace Privolix.Framework.Updates
         private static string BackupManagerApplication()
         {
             //Next try to generate the path of the current directory.
-            string backupFile = Path.Combine(FrameworkController.GetFrameworkFolder(), "Backup");
+            string backupFile = Path.Combine(FrameworkController.GetFrameworkFolder(), FrameworkConstants.BackupFolderName);
             if (Directory.Exists(backupFile) == false)
             {
                 Directory.CreateDirectory(backupFile);
             }
             //We'll delete the existing manager, if we exist. If not, we'll move it to temporary files.
-            backupFile = Path.Combine(backupFile, "PRIVOLIX Framework Manager.exe");
+            backupFile = Path.Combine(backupFile, FrameworkConstants.FrameworkManagerFileName);
             if (File.Exists(backupFile))
             {
                 try
@@ -347,7 +347,7 @@ namespace Privolix.Framework.Updates
                     File.Move(backupFile, Path.Combine(Path.GetDirectoryName(backupFile), Guid.NewGuid().ToString() + ".tmp"));
                 }
             }
-            string currentLocation = Path.Combine(FrameworkController.GetFrameworkFolder(), "PRIVOLIX Framework Manager.exe");
+            string currentLocation = Path.Combine(FrameworkController.GetFrameworkFolder(), FrameworkConstants.FrameworkManagerFileName);
             //The file should not exist now, and we should just move the file there.
             File.Copy(currentLocation, backupFile);
             return backupFile;
