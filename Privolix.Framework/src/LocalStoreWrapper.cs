@@ -236,7 +236,7 @@ namespace Privolix.Framework
                     {
                         if (dataTable != null)
                         {
-                            ((IDisposable)(dataTable)).Dispose();
+                            dataTable.Dispose();
                         }
                     }
                 }
@@ -244,7 +244,7 @@ namespace Privolix.Framework
                 {
                     if (packetAdapter != null)
                     {
-                        ((IDisposable)(packetAdapter)).Dispose();
+                        packetAdapter.Dispose();
                     }
                 }
             }
@@ -330,7 +330,7 @@ namespace Privolix.Framework
                         // With n rows, NextDouble()*(n-1) is rounded to nearest, so index ranges
                         // 0..n-1; for n=3 values below 0.25 give 0, 0.25 to 0.75 give 1, above
                         // give 2, so the end rows are picked half as often as middle ones.
-                        int randomIndex = (int)Convert.ToInt32(rand.NextDouble() * (dataTable.Rows.Count - 1));
+                        int randomIndex = Convert.ToInt32(rand.NextDouble() * (dataTable.Rows.Count - 1));
                         firstPacketRow = dataTable.Rows[randomIndex] as LocalStoreDataSet.DownloadPacketsRow;
                         rand = null;
                     }

@@ -86,7 +86,7 @@ namespace Privolix.Framework
 			{
 				this.m_InteractionKey = result.Key;
 				// Expiry uses the local clock, e.g. MinutesKeyExpires 15 at 10:00 gives 10:15.
-				this.m_InteractionKey.Expires = System.DateTime.Now.AddMinutes((double)unlockResult.MinutesKeyExpires);
+				this.m_InteractionKey.Expires = System.DateTime.Now.AddMinutes(unlockResult.MinutesKeyExpires);
 				this.m_FrameworkVersionOnServer = result.NewFrameworkVersion;
 				this.m_FrameworkUpdateGuidOnServer = result.NewFrameworkVersionUpdateGuid;
 				// Later calls send the key under RSA rather than the Guid itself.

@@ -48,7 +48,7 @@ namespace Privolix.Framework
 		{
 			get
 			{
-				if (this.m_ForwardUrl == (System.Uri)null)
+				if (this.m_ForwardUrl == null)
 				{
 					return string.Empty;
 				}
@@ -98,7 +98,7 @@ namespace Privolix.Framework
 		{
 			get
 			{
-				if (this.m_NewFrameworkVersionAvailable != (System.Version)null)
+				if (this.m_NewFrameworkVersionAvailable != null)
 				{
 					return this.m_NewFrameworkVersionAvailable.ToString();
 				}

@@ -298,8 +298,7 @@ namespace Privolix.PowerPoint.Utils
             btnGroup.Text = string.Empty;
             btnGroup.Width = 19;
             btnGroup.Height = 17;
-	    System.Resources.ResourceManager ResourceManager = Privolix.PowerPoint.Utils.Properties.Resources.ResourceManager;
-            btnGroup.Image = (System.Drawing.Image)ResourceManager.GetObject("DataContainer_MoveNextHS");
+            btnGroup.Image = Properties.Resources.DataContainer_MoveNextHS;
             btnGroup.Name = "btnGroup" + obj.GroupId.ToString();
             btnGroup.Location = new System.Drawing.Point(0, (i * 20) + 2);
             btnGroup.Visible = true;
