@@ -457,12 +457,12 @@ namespace Privolix.Framework
             }
         }
 
-        internal static void SetDownloadAsInstalled(Guid downloadGuid, bool complete)
+        internal static void SetDownloadAsInstalled(Guid downloadGuid, bool installed)
         {
             using (DownloadsTableAdapter adapter = new DownloadsTableAdapter())
             {
                 adapter.Connection.ConnectionString = LocalStoreWrapper.m_LocalStoreConnectionString;
-                adapter.SetDownloadInstalled(complete, FrameworkConstants.ConvertGuidToString(downloadGuid));
+                adapter.SetDownloadInstalled(installed, FrameworkConstants.ConvertGuidToString(downloadGuid));
             }
         }
 

@@ -13,31 +13,31 @@ namespace Privolix.Framework
 	{
 
 		/// <summary>
-		/// Guid that defines a update packet.
+		/// Guid that identifies the update.
 		/// </summary>
-		private Guid m_UpdatePacketGuid;
+		private Guid m_UpdateGuid;
 
 		/// <summary>
-		/// Serializable propert that gets or sets a guid that uniquely identifies an update file packet.
+		/// Serializable propert that gets or sets a guid that uniquely identifies an update.
 		/// </summary>
 		[XmlIgnore]
 		[Obfuscation(StripAfterObfuscation = true, Exclude = true, ApplyToMembers = false, Feature = "renaming")]
-		public Guid UpdatePacketGuid
+		public Guid UpdateGuid
 		{
-			get { return m_UpdatePacketGuid; }
-			set { m_UpdatePacketGuid = value; }
+			get { return m_UpdateGuid; }
+			set { m_UpdateGuid = value; }
 		}
 
 		/// <summary>
-		/// Serialization property that gets or sets update packet guid.
+		/// Serialization property that gets or sets update guid.
 		/// </summary>
 		[XmlAttribute("G")]
-		public byte[] SerializationUpdatePacketGuid
+		public byte[] SerializationUpdateGuid
 		{
 			// The guid travels as 16 raw bytes in the G attribute; the setter throws unless given
 			// exactly 16 bytes.
-			get { return m_UpdatePacketGuid.ToByteArray(); }
-			set { m_UpdatePacketGuid = new Guid(value); }
+			get { return m_UpdateGuid.ToByteArray(); }
+			set { m_UpdateGuid = new Guid(value); }
 		}
 	}
 }

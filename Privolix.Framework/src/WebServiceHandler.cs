@@ -215,7 +215,7 @@ namespace Privolix.Framework
 		public UpdateDefinition GetUpdateInformation(System.Guid updateGuid)
 		{
 			RequestUpdateInformationParameter parameter = new RequestUpdateInformationParameter();
-			parameter.UpdatePacketGuid = updateGuid;
+			parameter.UpdateGuid = updateGuid;
 			byte[] data = FrameworkConstants.SerializeAndEncryptClassToString(parameter, this.m_EncryptionPassword, this.m_EncryptionVector);
 			byte[] response = this.m_WebServiceProxy.GetUpdateInformation(this.m_EncryptedInteractionKey, data);
 			data = null;

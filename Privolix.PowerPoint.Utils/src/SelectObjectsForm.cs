@@ -266,30 +266,30 @@ namespace Privolix.PowerPoint.Utils
 
         public void AddControl(ShapeObject obj, int i, bool isChecked, string checkBoxText)
         {
-            System.Windows.Forms.CheckBox checkBox1 = new System.Windows.Forms.CheckBox();
-            checkBox1.Text = checkBoxText;
+            System.Windows.Forms.CheckBox checkBox = new System.Windows.Forms.CheckBox();
+            checkBox.Text = checkBoxText;
             if (obj.GroupShape)
             {
                 string controlName = "chk" + obj.ShapeName;
-                checkBox1.Name = controlName.Replace(" ", "");
+                checkBox.Name = controlName.Replace(" ", "");
             }
             else
             {
-                checkBox1.Name = "chk" + obj.ShapeName.Replace(" ", "");
+                checkBox.Name = "chk" + obj.ShapeName.Replace(" ", "");
             }
             if (obj.ShapeType == "msoGroup")
             {
-                checkBox1.Tag = obj.GroupId;
+                checkBox.Tag = obj.GroupId;
             }
             else
             {
-                checkBox1.Tag = obj.ShapeCount;
+                checkBox.Tag = obj.ShapeCount;
             }
-            checkBox1.Location = new System.Drawing.Point(22, i * 20);
-            checkBox1.Width = 230;
-            checkBox1.Checked = isChecked;
-            checkBox1.Click += this.chkObject_Click;
-            this.pnlTop.Controls.Add(checkBox1);
+            checkBox.Location = new System.Drawing.Point(22, i * 20);
+            checkBox.Width = 230;
+            checkBox.Checked = isChecked;
+            checkBox.Click += this.chkObject_Click;
+            this.pnlTop.Controls.Add(checkBox);
         }
 
         public void AddGroupButton(ShapeObject obj, int i)

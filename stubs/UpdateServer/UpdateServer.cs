@@ -191,7 +191,7 @@ namespace Privolix.UpdateServer
                 case "GetUpdateInformation":
                     RequestUpdateInformationParameter information = (RequestUpdateInformationParameter)FrameworkConstants.DeserializeClass(data, sessionKey, sessionVector, typeof(RequestUpdateInformationParameter));
                     RequestUpdateInformationResult informationResult = new RequestUpdateInformationResult();
-                    informationResult.UpdateDefinition = this.m_Updates.Find(update => update.UpdateGuid == information.UpdatePacketGuid);
+                    informationResult.UpdateDefinition = this.m_Updates.Find(update => update.UpdateGuid == information.UpdateGuid);
                     return FrameworkConstants.SerializeAndEncryptClassToString(informationResult, sessionKey, sessionVector);
                 case "GetUpdatePacket":
                     RequestPacketParameter packet = (RequestPacketParameter)FrameworkConstants.DeserializeClass(data, sessionKey, sessionVector, typeof(RequestPacketParameter));
